@@ -15,7 +15,7 @@ namespace ExcelAddIn1
     {
         public CustomHttpClient()
         {
-            BaseAddress = new Uri("https://www.docs-service.example:8080/");
+            BaseAddress = new Uri(Environment.GetEnvironmentVariable("DOCS_SERVICE_URL") ?? "https://www.docs-service.example:8080/");
             Timeout = TimeSpan.FromMinutes(5);
             // The header is added only while the token's ".expires" time is still in the future;
             // DateTime.Parse throws if that text does not parse.

@@ -31,6 +31,12 @@ namespace ExcelAddIn1
 
         internal RibbonLabel version;
 
+        internal RibbonButton button2;
+
+        internal RibbonButton userChangeBtn;
+
+        internal RibbonButton button1;
+
         private void Ribbon1_Load(object sender, RibbonUIEventArgs e)
         {
         }

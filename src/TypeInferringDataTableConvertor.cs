@@ -1,9 +1,100 @@
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
+using System.Linq;
 
 namespace ExcelAddIn1
 {
+    /// <summary>
+    /// Reads a JSON array of flat objects into a DataTable whose column types come from the values:
+    /// long, double (integers mixed with floats), bool, DateTime, else string.
+    /// </summary>
+    public class TypeInferringDataTableConverter : JsonConverter
+    {
+        public override bool CanWrite { get { return false; } }
+
+        public override bool CanConvert(Type objectType)
+        {
+            return objectType == typeof(DataTable);
+        }
+
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+            if (reader.TokenType != JsonToken.StartArray)
+            {
+                throw reader.Create("Unexpected JSON token when reading DataTable. Expected StartArray, got {0}.", reader.TokenType);
+            }
+            // Columns keep the order in which their names first appear.
+            var columns = new List<string>();
+            var rows = new List<Dictionary<string, object>>();
+            reader.ReadAndAssert();
+            while (reader.TokenType != JsonToken.EndArray)
+            {
+                if (reader.TokenType != JsonToken.StartObject)
+                {
+                    throw reader.Create("Unexpected JSON token when reading DataTable. Expected StartObject, got {0}.", reader.TokenType);
+                }
+                var row = new Dictionary<string, object>();
+                reader.ReadAndAssert();
+                while (reader.TokenType != JsonToken.EndObject)
+                {
+                    string name = (string)reader.Value;
+                    reader.ReadAndAssert();
+                    if (reader.TokenType == JsonToken.StartObject || reader.TokenType == JsonToken.StartArray)
+                    {
+                        throw reader.Create("Unexpected JSON token when reading DataTable: {0}.", reader.TokenType);
+                    }
+                    if (!columns.Contains(name))
+                    {
+                        columns.Add(name);
+                    }
+                    row[name] = reader.Value;
+                    reader.ReadAndAssert();
+                }
+                rows.Add(row);
+                reader.ReadAndAssert();
+            }
+
+            var table = new DataTable();
+            foreach (string name in columns)
+            {
+                var values = rows.Select(r => r.ContainsKey(name) ? r[name] : null).Where(v => v != null).ToList();
+                Type type = typeof(string);
+                if (values.Count > 0 && values.All(v => v is long))
+                    type = typeof(long);
+                else if (values.Count > 0 && values.All(v => v is long || v is double))
+                    type = typeof(double);
+                else if (values.Count > 0 && values.All(v => v is bool))
+                    type = typeof(bool);
+                else if (values.Count > 0 && values.All(v => v is DateTime))
+                    type = typeof(DateTime);
+                table.Columns.Add(name, type);
+            }
+            foreach (var row in rows)
+            {
+                DataRow dataRow = table.NewRow();
+                foreach (DataColumn column in table.Columns)
+                {
+                    object value;
+                    dataRow[column] = row.TryGetValue(column.ColumnName, out value) && value != null ? Convert.ChangeType(value, column.DataType, CultureInfo.InvariantCulture) : DBNull.Value;
+                }
+                table.Rows.Add(dataRow);
+            }
+            return table;
+        }
+    }
+
     internal static class JsonSerializationExceptionHelper
     {
         /// <summary>

@@ -1,0 +1,177 @@
+// Stand-in for Excel's object model (Microsoft.Office.Interop.Excel): a plain in-memory sheet for
+// one workbook file, with only the members the add-in and the stand-in host call.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+
+namespace Microsoft.Office.Interop.Excel
+{
+    public class Application
+    {
+        public Workbook ActiveWorkbook { get; }
+        public Worksheet ActiveSheet { get; } = new Worksheet();
+        public RangePair Range { get; } = new RangePair();
+
+        public Application(string workbookFile)
+        {
+            ActiveWorkbook = new Workbook(Path.GetFullPath(workbookFile));
+        }
+
+        /// <summary>Type 8 asks for a cell address such as B2; false when cancelled or left empty.</summary>
+        public object InputBox(string Prompt, object Title, object Default, object Left, object Top, object HelpFile, object HelpContextID, object Type)
+        {
+            var text = new TextBox { Dock = DockStyle.Top };
+            var ok = new Button { Text = "Aceptar", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+            var form = new Form { Text = Title as string, Width = 360, Height = 140, AcceptButton = ok, StartPosition = FormStartPosition.CenterScreen };
+            form.Controls.AddRange(new Control[] { ok, text, new Label { Text = Prompt, Dock = DockStyle.Top } });
+            Match m;
+            if (form.ShowDialog() == DialogResult.OK && (m = Regex.Match(text.Text.Trim().ToUpperInvariant(), "^([A-Z]+)([0-9]+)$")).Success)
+            {
+                int column = 0;
+                foreach (char c in m.Groups[1].Value)
+                {
+                    column = column * 26 + c - 'A' + 1;
+                }
+                return ActiveSheet.Cells[int.Parse(m.Groups[2].Value), column];
+            }
+            return false;
+        }
+    }
+
+    public class Workbook
+    {
+        public string FullName { get; }
+
+        public Workbook(string fullName)
+        {
+            FullName = fullName;
+        }
+
+        /// <summary>Copies the file the workbook was opened from; the stand-in writes no xlsx.</summary>
+        public void SaveCopyAs(string Filename)
+        {
+            File.Copy(FullName, Filename, true);
+        }
+    }
+
+    public class Worksheet
+    {
+        internal readonly Dictionary<Tuple<int, int>, object> values = new Dictionary<Tuple<int, int>, object>();
+
+        /// <summary>Raised after the add-in writes or clears cells, from whichever thread did it.</summary>
+        public event EventHandler Changed;
+
+        public Range Cells { get; }
+
+        public Worksheet()
+        {
+            Cells = new Range(this, 1, 1, int.MaxValue, int.MaxValue);
+        }
+
+        internal void OnChanged()
+        {
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class Range
+    {
+        internal readonly int lastRow, lastColumn;
+
+        public Worksheet Worksheet { get; }
+        public int Row { get; }
+        public int Column { get; }
+        public RangeValue Value { get; }
+
+        internal Range(Worksheet sheet, int row, int column, int lastRow, int lastColumn)
+        {
+            Worksheet = sheet;
+            Row = row;
+            Column = column;
+            this.lastRow = lastRow;
+            this.lastColumn = lastColumn;
+            Value = new RangeValue(this);
+        }
+
+        public Range this[object RowIndex, object ColumnIndex]
+        {
+            get
+            {
+                int row = Row + (int)RowIndex - 1, column = Column + (int)ColumnIndex - 1;
+                return new Range(Worksheet, row, column, row, column);
+            }
+        }
+
+        public void ClearContents()
+        {
+            lock (Worksheet.values)
+            {
+                Worksheet.values.Keys.Where(k => k.Item1 >= Row && k.Item1 <= lastRow && k.Item2 >= Column && k.Item2 <= lastColumn).ToList().ForEach(k => Worksheet.values.Remove(k));
+            }
+            Worksheet.OnChanged();
+        }
+    }
+
+    public class RangeValue
+    {
+        private readonly Range range;
+
+        internal RangeValue(Range range)
+        {
+            this.range = range;
+        }
+
+        /// <summary>Reads the top-left cell; a 2-D array is written from it, null and DBNull leaving cells empty.</summary>
+        public object this[object RangeValueDataType]
+        {
+            get
+            {
+                lock (range.Worksheet.values)
+                {
+                    object value;
+                    range.Worksheet.values.TryGetValue(Tuple.Create(range.Row, range.Column), out value);
+                    return value;
+                }
+            }
+            set
+            {
+                object[,] array = value as object[,] ?? new object[,] { { value } };
+                lock (range.Worksheet.values)
+                {
+                    for (int i = 0; i < array.GetLength(0); i++)
+                    {
+                        for (int j = 0; j < array.GetLength(1); j++)
+                        {
+                            var key = Tuple.Create(range.Row + i, range.Column + j);
+                            if (array[i, j] == null || array[i, j] is DBNull)
+                            {
+                                range.Worksheet.values.Remove(key);
+                            }
+                            else
+                            {
+                                range.Worksheet.values[key] = array[i, j];
+                            }
+                        }
+                    }
+                }
+                range.Worksheet.OnChanged();
+            }
+        }
+    }
+
+    public class RangePair
+    {
+        /// <summary>The block between two cells of the same sheet.</summary>
+        public Range this[object Cell1, object Cell2]
+        {
+            get
+            {
+                Range first = (Range)Cell1, last = (Range)Cell2;
+                return new Range(first.Worksheet, first.Row, first.Column, last.Row, last.Column);
+            }
+        }
+    }
+}
