@@ -114,9 +114,11 @@ namespace ExcelAddIn1
             this.filterCombo.SetBounds(100, 45, 220, 21);
             this.filterCombo.SelectedIndexChanged += new EventHandler(this.filterCombo_SelectedIndexChanged);
             this.fromPicker.SetBounds(100, 75, 220, 20);
+            this.fromPicker.Format = DateTimePickerFormat.Short;
             this.fromPicker.ShowCheckBox = true;
             this.fromPicker.Checked = false;
             this.toPicker.SetBounds(100, 105, 220, 20);
+            this.toPicker.Format = DateTimePickerFormat.Short;
             this.toPicker.ShowCheckBox = true;
             this.toPicker.Checked = false;
             this.acceptButton.Location = new Point(140, 140);

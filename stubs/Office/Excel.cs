@@ -27,6 +27,7 @@ namespace Microsoft.Office.Interop.Excel
             var ok = new Button { Text = "Aceptar", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
             var form = new Form { Text = Title as string, Width = 360, Height = 140, AcceptButton = ok, StartPosition = FormStartPosition.CenterScreen };
             form.Controls.AddRange(new Control[] { ok, text, new Label { Text = Prompt, Dock = DockStyle.Top } });
+            form.ActiveControl = text;
             Match m;
             if (form.ShowDialog() == DialogResult.OK && (m = Regex.Match(text.Text.Trim().ToUpperInvariant(), "^([A-Z]+)([0-9]+)$")).Success)
             {
