@@ -15,9 +15,8 @@ namespace ExcelAddIn1
         {
             using (var httpClient = new CustomHttpClient())
             {
-                // The name is appended unescaped, so characters such as '&' or '#' change the
-                // query.
-                var url = "/api/documents/?primaryName=" + name;
+                // The name is escaped, so characters such as '&' or '#' stay part of the value.
+                var url = "/api/documents/?primaryName=" + Uri.EscapeDataString(name);
 
                 // Blocking on .Result waits on the calling thread for up to the five-minute client
                 // timeout.
@@ -86,9 +85,10 @@ namespace ExcelAddIn1
         public byte[] GetActiveWorkbook(Microsoft.Office.Interop.Excel.Application app)
         {
 
-            // The temp file GetTempFileName creates is left behind; only the ".xlsx" copy is
-            // deleted below.
-            String tempPath = System.IO.Path.GetTempFileName()+".xlsx";
+            // GetTempFileName creates an empty file; both it and the ".xlsx" copy are deleted
+            // below.
+            String tempFile = System.IO.Path.GetTempFileName();
+            String tempPath = tempFile+".xlsx";
             try
             {
 
@@ -102,6 +102,7 @@ namespace ExcelAddIn1
                 // The check covers a failed save, where no copy was ever written.
                 if (System.IO.File.Exists(tempPath))
                     System.IO.File.Delete(tempPath);
+                System.IO.File.Delete(tempFile);
             }
 
 
