@@ -70,15 +70,11 @@ namespace ExcelAddIn1
             foreach (string name in columns)
             {
                 var values = rows.Select(r => r.ContainsKey(name) ? r[name] : null).Where(v => v != null).ToList();
-                Type type = typeof(string);
-                if (values.Count > 0 && values.All(v => v is long))
-                    type = typeof(long);
-                else if (values.Count > 0 && values.All(v => v is long || v is double))
-                    type = typeof(double);
-                else if (values.Count > 0 && values.All(v => v is bool))
-                    type = typeof(bool);
-                else if (values.Count > 0 && values.All(v => v is DateTime))
-                    type = typeof(DateTime);
+                Type type = values.Count == 0 ? typeof(string)
+                    : values.All(v => v is long) ? typeof(long)
+                    : values.All(v => v is long || v is double) ? typeof(double)
+                    : values.All(v => v is bool) ? typeof(bool)
+                    : values.All(v => v is DateTime) ? typeof(DateTime) : typeof(string);
                 table.Columns.Add(name, type);
             }
             foreach (var row in rows)

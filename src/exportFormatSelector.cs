@@ -90,11 +90,7 @@ namespace ExcelAddIn1
             this.selectedFilter = null;
             if (filter != null || this.fromPicker.Checked || this.toPicker.Checked)
             {
-                this.selectedFilter = new FilterDTO();
-                this.selectedFilter.uniqueId = filter?.uniqueId;
-                this.selectedFilter.name = filter?.name;
-                this.selectedFilter.dateFrom = dateText(this.fromPicker);
-                this.selectedFilter.dateTo = dateText(this.toPicker);
+                this.selectedFilter = new FilterDTO { uniqueId = filter?.uniqueId, dateFrom = dateText(this.fromPicker), dateTo = dateText(this.toPicker) };
             }
             this.DialogResult = DialogResult.OK;
         }
@@ -128,10 +124,11 @@ namespace ExcelAddIn1
             this.cancelButton.Text = "Cancelar";
             this.cancelButton.DialogResult = DialogResult.Cancel;
             this.ClientSize = new Size(340, 180);
-            this.Controls.Add(new Label { Text = "Exportación", Location = new Point(15, 18), AutoSize = true });
-            this.Controls.Add(new Label { Text = "Filtro", Location = new Point(15, 48), AutoSize = true });
-            this.Controls.Add(new Label { Text = "Desde", Location = new Point(15, 78), AutoSize = true });
-            this.Controls.Add(new Label { Text = "Hasta", Location = new Point(15, 108), AutoSize = true });
+            string[] captions = { "Exportación", "Filtro", "Desde", "Hasta" };
+            for (int i = 0; i < captions.Length; i++)
+            {
+                this.Controls.Add(new Label { Text = captions[i], Location = new Point(15, 18 + 30 * i), AutoSize = true });
+            }
             this.Controls.AddRange(new Control[] { this.exportCombo, this.filterCombo, this.fromPicker, this.toPicker, this.acceptButton, this.cancelButton });
             this.AcceptButton = this.acceptButton;
             this.CancelButton = this.cancelButton;

@@ -5,11 +5,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -93,7 +91,7 @@ namespace DocsService
             string header = request.Headers["Authorization"] ?? "";
             if (!header.StartsWith("Bearer ") || !tokens.TryGetValue(header.Substring(7), out session) || session.Item2 < DateTime.UtcNow)
             {
-                body = new { message = "Authorization has been denied for this request." };
+                body = new { error = "unauthorized" };
                 return 401;
             }
             string owner = (string)session.Item1["uniqueId"];
@@ -118,7 +116,7 @@ namespace DocsService
             }
             if (path[1] == "filter" && get && path.Length == 2)
             {
-                body = data["filters"].Select(f => new { uniqueId = f["uniqueId"], name = f["name"], dateFrom = f["dateFrom"], dateTo = f["dateTo"], primaryName = f["primaryName"] });
+                body = data["filters"];
                 return 200;
             }
             if (path[1] != "documents")
@@ -132,29 +130,23 @@ namespace DocsService
                     .Select(d => new { uniqueId = d["uniqueId"], name = d["name"], creationDate = d["creationDate"] });
                 return 200;
             }
-            JObject info = post ? JObject.Parse(text) : null;
-            byte[] bytes = Convert.FromBase64String((string)info?["fileContent"] ?? "");
-            JObject document;
+            JObject info = post ? JObject.Parse(text) : null, document = null;
             if (post && path.Length == 2)
             {
-                if (bytes.Length == 0)
-                {
-                    return 400;
-                }
                 document = new JObject { ["uniqueId"] = Guid.NewGuid().ToString(), ["name"] = info["fileName"], ["owner"] = owner, ["creationDate"] = DateTime.Now, ["versions"] = 0 };
-                documents.Add(document);
             }
             else if (post && path.Length == 4 && path[3] == "version")
             {
                 document = documents.FirstOrDefault(d => (string)d["owner"] == owner && Same(d["uniqueId"], path[2]));
-                if (document == null || bytes.Length == 0)
-                {
-                    return document == null ? 404 : 400;
-                }
             }
-            else
+            byte[] bytes = Convert.FromBase64String((string)info?["fileContent"] ?? "");
+            if (document == null || bytes.Length == 0)
             {
-                return 404;
+                return document == null ? 404 : 400;
+            }
+            if (!documents.Contains(document))
+            {
+                documents.Add(document);
             }
             int version = (int)document["versions"] + 1;
             document["versions"] = version;
@@ -174,12 +166,7 @@ namespace DocsService
                 body = new { error = "invalid_grant" };
                 return 400;
             }
-            byte[] random = new byte[32];
-            using (var generator = RandomNumberGenerator.Create())
-            {
-                generator.GetBytes(random);
-            }
-            string token = Convert.ToBase64String(random);
+            string token = Convert.ToBase64String(Guid.NewGuid().ToByteArray().Concat(Guid.NewGuid().ToByteArray()).ToArray());
             DateTime issued = DateTime.UtcNow, expires = issued.AddDays(1);
             tokens[token] = Tuple.Create(user, expires);
             body = new Dictionary<string, object>
@@ -200,12 +187,11 @@ namespace DocsService
             return string.IsNullOrEmpty(query) ? (string)saved ?? "" : query;
         }
 
+        /// <summary>Dates are ISO text, so they compare as text.</summary>
         private static bool Between(JToken value, string from, string to)
         {
-            DateTime date;
-            bool isDate = DateTime.TryParse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
-            return (from == "" || isDate && date >= DateTime.Parse(from, CultureInfo.InvariantCulture))
-                && (to == "" || isDate && date <= DateTime.Parse(to, CultureInfo.InvariantCulture));
+            string date = (string)value ?? "";
+            return (from == "" || date != "" && string.CompareOrdinal(date, from) >= 0) && (to == "" || date != "" && string.CompareOrdinal(date.Substring(0, 10), to) <= 0);
         }
     }
 }

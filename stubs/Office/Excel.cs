@@ -17,7 +17,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Application(string workbookFile)
         {
-            ActiveWorkbook = new Workbook(Path.GetFullPath(workbookFile));
+            ActiveWorkbook = new Workbook { FullName = Path.GetFullPath(workbookFile) };
         }
 
         /// <summary>Type 8 asks for a cell address such as B2; false when cancelled or left empty.</summary>
@@ -29,27 +29,18 @@ namespace Microsoft.Office.Interop.Excel
             form.Controls.AddRange(new Control[] { ok, text, new Label { Text = Prompt, Dock = DockStyle.Top } });
             form.ActiveControl = text;
             Match m;
-            if (form.ShowDialog() == DialogResult.OK && (m = Regex.Match(text.Text.Trim().ToUpperInvariant(), "^([A-Z]+)([0-9]+)$")).Success)
+            if (form.ShowDialog() != DialogResult.OK || !(m = Regex.Match(text.Text.Trim().ToUpperInvariant(), "^([A-Z]+)([0-9]+)$")).Success)
             {
-                int column = 0;
-                foreach (char c in m.Groups[1].Value)
-                {
-                    column = column * 26 + c - 'A' + 1;
-                }
-                return ActiveSheet.Cells[int.Parse(m.Groups[2].Value), column];
+                return false;
             }
-            return false;
+            int column = m.Groups[1].Value.Aggregate(0, (sum, c) => sum * 26 + c - 'A' + 1);
+            return ActiveSheet.Cells[int.Parse(m.Groups[2].Value), column];
         }
     }
 
     public class Workbook
     {
-        public string FullName { get; }
-
-        public Workbook(string fullName)
-        {
-            FullName = fullName;
-        }
+        public string FullName { get; internal set; }
 
         /// <summary>Copies the file the workbook was opened from; the stand-in writes no xlsx.</summary>
         public void SaveCopyAs(string Filename)
@@ -62,7 +53,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal readonly Dictionary<Tuple<int, int>, object> values = new Dictionary<Tuple<int, int>, object>();
 
-        /// <summary>Raised after the add-in writes or clears cells, from whichever thread did it.</summary>
+        /// <summary>Raised after cells are written or cleared, on the thread that did it.</summary>
         public event EventHandler Changed;
 
         public Range Cells { get; }
@@ -72,20 +63,24 @@ namespace Microsoft.Office.Interop.Excel
             Cells = new Range(this, 1, 1, int.MaxValue, int.MaxValue);
         }
 
-        internal void OnChanged()
+        internal void Change(Action<Dictionary<Tuple<int, int>, object>> change)
         {
+            lock (values)
+            {
+                change(values);
+            }
             Changed?.Invoke(this, EventArgs.Empty);
         }
     }
 
     public class Range
     {
-        internal readonly int lastRow, lastColumn;
+        private readonly int lastRow, lastColumn;
 
         public Worksheet Worksheet { get; }
         public int Row { get; }
         public int Column { get; }
-        public RangeValue Value { get; }
+        public RangeValue Value { get { return new RangeValue { range = this }; } }
 
         internal Range(Worksheet sheet, int row, int column, int lastRow, int lastColumn)
         {
@@ -94,71 +89,51 @@ namespace Microsoft.Office.Interop.Excel
             Column = column;
             this.lastRow = lastRow;
             this.lastColumn = lastColumn;
-            Value = new RangeValue(this);
         }
 
         public Range this[object RowIndex, object ColumnIndex]
         {
-            get
-            {
-                int row = Row + (int)RowIndex - 1, column = Column + (int)ColumnIndex - 1;
-                return new Range(Worksheet, row, column, row, column);
-            }
+            get { return new Range(Worksheet, Row + (int)RowIndex - 1, Column + (int)ColumnIndex - 1, Row + (int)RowIndex - 1, Column + (int)ColumnIndex - 1); }
         }
 
         public void ClearContents()
         {
-            lock (Worksheet.values)
-            {
-                Worksheet.values.Keys.Where(k => k.Item1 >= Row && k.Item1 <= lastRow && k.Item2 >= Column && k.Item2 <= lastColumn).ToList().ForEach(k => Worksheet.values.Remove(k));
-            }
-            Worksheet.OnChanged();
+            Worksheet.Change(values => values.Keys.Where(k => k.Item1 >= Row && k.Item1 <= lastRow && k.Item2 >= Column && k.Item2 <= lastColumn).ToList().ForEach(k => values.Remove(k)));
         }
     }
 
     public class RangeValue
     {
-        private readonly Range range;
-
-        internal RangeValue(Range range)
-        {
-            this.range = range;
-        }
+        internal Range range;
 
         /// <summary>Reads the top-left cell; a 2-D array is written from it, null and DBNull leaving cells empty.</summary>
         public object this[object RangeValueDataType]
         {
             get
             {
+                object value;
                 lock (range.Worksheet.values)
                 {
-                    object value;
                     range.Worksheet.values.TryGetValue(Tuple.Create(range.Row, range.Column), out value);
-                    return value;
                 }
+                return value;
             }
             set
             {
                 object[,] array = value as object[,] ?? new object[,] { { value } };
-                lock (range.Worksheet.values)
+                range.Worksheet.Change(values =>
                 {
-                    for (int i = 0; i < array.GetLength(0); i++)
+                    for (int i = 0; i < array.Length; i++)
                     {
-                        for (int j = 0; j < array.GetLength(1); j++)
+                        var key = Tuple.Create(range.Row + i / array.GetLength(1), range.Column + i % array.GetLength(1));
+                        object cell = array[i / array.GetLength(1), i % array.GetLength(1)];
+                        values.Remove(key);
+                        if (cell != null && !(cell is DBNull))
                         {
-                            var key = Tuple.Create(range.Row + i, range.Column + j);
-                            if (array[i, j] == null || array[i, j] is DBNull)
-                            {
-                                range.Worksheet.values.Remove(key);
-                            }
-                            else
-                            {
-                                range.Worksheet.values[key] = array[i, j];
-                            }
+                            values[key] = cell;
                         }
                     }
-                }
-                range.Worksheet.OnChanged();
+                });
             }
         }
     }
@@ -168,11 +143,7 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>The block between two cells of the same sheet.</summary>
         public Range this[object Cell1, object Cell2]
         {
-            get
-            {
-                Range first = (Range)Cell1, last = (Range)Cell2;
-                return new Range(first.Worksheet, first.Row, first.Column, last.Row, last.Column);
-            }
+            get { return new Range(((Range)Cell1).Worksheet, ((Range)Cell1).Row, ((Range)Cell1).Column, ((Range)Cell2).Row, ((Range)Cell2).Column); }
         }
     }
 }

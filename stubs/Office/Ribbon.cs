@@ -36,12 +36,6 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public class RibbonControlEventArgs : EventArgs
     {
-        public RibbonControl Control { get; }
-
-        public RibbonControlEventArgs(RibbonControl control)
-        {
-            Control = control;
-        }
     }
 
     public class RibbonUIEventArgs : EventArgs
@@ -58,7 +52,7 @@ namespace Microsoft.Office.Tools.Ribbon
         public RibbonButton CreateRibbonButton() { return new RibbonButton(); }
     }
 
-    public class RibbonControl
+    public class RibbonControl : Component
     {
         public string Name { get; set; }
         public string Label { get; set; }
@@ -94,15 +88,14 @@ namespace Microsoft.Office.Tools.Ribbon
         /// <summary>What Office does when the user clicks the button.</summary>
         public void PerformClick()
         {
-            Click?.Invoke(this, new RibbonControlEventArgs(this));
+            Click?.Invoke(this, new RibbonControlEventArgs());
         }
     }
 
-    public class RibbonBase : Component
+    public class RibbonBase : RibbonControl
     {
         public RibbonFactory Factory { get; }
         public IList<RibbonTab> Tabs { get; } = new List<RibbonTab>();
-        public string Name { get; set; }
         public string RibbonType { get; set; }
 
         public event RibbonUIEventHandler Load;
@@ -118,9 +111,6 @@ namespace Microsoft.Office.Tools.Ribbon
         {
             Load?.Invoke(this, new RibbonUIEventArgs());
         }
-
-        public void SuspendLayout() { }
-        public void ResumeLayout(bool performLayout) { }
     }
 
     public class RibbonCollectionBase
