@@ -20,7 +20,7 @@ namespace ExcelHost
             var ribbon = new Ribbon1();
             ribbon.PerformLoad();
             // As Office does, an exception from a click is reported and the window stays up.
-            Application.ThreadException += (sender, e) => MessageBox.Show(e.Exception.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            Application.ThreadException += (sender, e) => MessageBox.Show(e.Exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
             var form = new Form { Text = excel.ActiveWorkbook.FullName, Size = new Size(1000, 600) };
             var bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 110 };
