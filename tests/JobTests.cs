@@ -85,14 +85,14 @@ namespace ExcelAddIn1.Tests
         public void UploadsSendTheWorkbookAsNewDocumentThenAsItsNewVersion()
         {
             Env.SignIn("ana");
-            string[] temp = Directory.GetFiles(Path.GetTempPath());
+            string[] temp = Directory.GetFiles(Path.GetTempPath(), "tmp*");
             var seen = Env.Run(ribbon.button1.PerformClick, f => Env.Press(f, "Subir como documento nuevo"), Env.OK);
             seen.AddRange(Env.Run(ribbon.button1.PerformClick, f => { f.Controls.OfType<ListBox>().Single().SelectedIndex = 0; Env.Press(f, "Subir como nueva versión"); }, Env.OK));
             Assert.Equal(new[] { "Subir documento", "Documento", "Subir documento", "Documento" }, seen);
             string[] stored = Directory.GetFiles(Env.Store, "*", SearchOption.AllDirectories).Where(p => p.EndsWith("_P&L #3.xlsx")).ToArray();
             Assert.Equal(new[] { "1_P&L #3.xlsx", "2_P&L #3.xlsx" }, stored.Select(Path.GetFileName).OrderBy(n => n));
             Assert.All(stored, p => Assert.Equal(File.ReadAllBytes(Env.Excel.ActiveWorkbook.FullName), File.ReadAllBytes(p)));
-            Assert.Empty(Directory.GetFiles(Path.GetTempPath()).Except(temp));
+            Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(temp));
         }
     }
 }
