@@ -125,21 +125,18 @@ namespace ExcelAddIn1
                         {
                             Loading frm = new Loading("Cargando datos...\n Dependiendo de la información este proceso puede tardar varios minutos");
                             frm.Show();
-                            // Fetching and writing run off the UI thread so the loading form stays
-                            // responsive; the error box is shown from that worker thread.
-                            await Task.Run(delegate ()
+                            // Only the fetch runs off the UI thread, so the loading form stays
+                            // responsive; writing to Excel and the dialogs stay on Excel's thread.
+                            try
                             {
-                                try
-                                {
-                                    ExportService exportService3 = new ExportService();
-                                    System.Data.DataTable dt = exportService3.GetData(selectedExport.uniqueId, exportFormatSelector.selectedFilter);
-                                    this.WriteDataTable(range, dt);
-                                }
-                                catch (Exception)
-                                {
-                                    MessageBox.Show("Ha ocurrido un error con su exportación.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
-                                }
-                            });
+                                ExportService exportService3 = new ExportService();
+                                System.Data.DataTable dt = await Task.Run(() => exportService3.GetData(selectedExport.uniqueId, exportFormatSelector.selectedFilter));
+                                this.WriteDataTable(range, dt);
+                            }
+                            catch (Exception)
+                            {
+                                MessageBox.Show("Ha ocurrido un error con su exportación.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                            }
                             // Closed after the task completes, whether the export succeeded or
                             // failed.
                             frm.Close();
@@ -228,7 +225,17 @@ namespace ExcelAddIn1
                 string fullName = Globals.ThisAddIn.Application.ActiveWorkbook.FullName;
                 Loading loading = new Loading("Cargando sus documentos similares...");
                 loading.Show();
-                List<MinifiedControllableDTO> myDocuments = documentService.GetMyDocuments(fullName);
+                List<MinifiedControllableDTO> myDocuments;
+                try
+                {
+                    myDocuments = documentService.GetMyDocuments(fullName);
+                }
+                catch (Exception)
+                {
+                    loading.Close();
+                    MessageBox.Show("Ha ocurrido un error al cargar sus documentos.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    return;
+                }
                 loading.Close();
                 documentSelector documentSelector = new documentSelector(myDocuments, fullName);
                 documentSelector.ShowDialog();

@@ -2,6 +2,7 @@ using Microsoft.Office.Tools.Ribbon;
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -63,6 +64,7 @@ namespace ExcelAddIn1.Tests
         {
             Env.SignIn("ana");
             var cells = Env.Excel.ActiveSheet.Cells;
+            Thread ui = Thread.CurrentThread;
             cells[40, 9].Value[Type.Missing] = "viejo";
             Action<Form> choose = f =>
             {
@@ -71,7 +73,7 @@ namespace ExcelAddIn1.Tests
                 combos[1].SelectedIndex = 1;
                 Env.Press(f, "Aceptar");
             };
-            var seen = Env.Run(ribbon.button2.PerformClick, f => Env.Press(f, "Aceptar"), Env.OK, choose, Env.Type("B2", "Aceptar"), f => Env.Press(f, "Yes"));
+            var seen = Env.Run(ribbon.button2.PerformClick, f => Env.Press(f, "Aceptar"), Env.OK, choose, Env.Type("B2", "Aceptar"), f => { Assert.Same(ui, Thread.CurrentThread); Env.Press(f, "Yes"); });
             Assert.Equal(new[] { "Obtener datos", "Exportación", "Obtener datos", "Rango", "Limpiar hoja" }, seen);
             Func<int, object[]> row = r => Enumerable.Range(2, 5).Select(c => cells[r, c].Value[Type.Missing]).ToArray();
             Assert.Equal(new object[] { "fecha", "cliente", "unidades", "importe", "pagado" }, row(2));
@@ -93,6 +95,8 @@ namespace ExcelAddIn1.Tests
             Assert.Equal(new[] { "1_P&L #3.xlsx", "2_P&L #3.xlsx" }, stored.Select(Path.GetFileName).OrderBy(n => n));
             Assert.All(stored, p => Assert.Equal(File.ReadAllBytes(Env.Excel.ActiveWorkbook.FullName), File.ReadAllBytes(p)));
             Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(temp));
+            LoginService.token.access_token = "revocado";
+            Assert.Equal(new[] { "Error" }, Env.Run(ribbon.button1.PerformClick, Env.OK));
         }
     }
 }
