@@ -49,30 +49,22 @@ namespace ExcelAddIn1
             // boolean false instead of a Range.
             object obj = Globals.ThisAddIn.Application.InputBox(message, title, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, 8);
             // A bool result means the prompt was cancelled, so callers get null and must stop.
-            bool flag = obj is bool;
-            Range result;
-            if (flag)
+            if (obj is bool)
             {
-                result = null;
+                return null;
             }
-            else
-            {
-                result = (Range)obj;
-            }
-            return result;
+            return (Range)obj;
         }
 
         private async void button2_Click(object sender, RibbonControlEventArgs e)
         {
             // Proceeds only when a session already exists or a fresh login succeeds; otherwise the
             // click does nothing.
-            bool flag = !LoginService.checkLog() && !LoginService.doLogin();
-            if (!flag)
+            if (LoginService.checkLog() || LoginService.doLogin())
             {
                 // Exports are fetched once and cached until the user changes; an empty list counts
                 // as not loaded and is fetched again.
-                bool flag2 = this.exports == null || this.exports.Count <= 0;
-                if (flag2)
+                if (this.exports == null || this.exports.Count <= 0)
                 {
                     Loading loading = new Loading("Cargando sus exportaciones...");
                     loading.Show();
@@ -88,8 +80,7 @@ namespace ExcelAddIn1
                     }
                     loading.Close();
                 }
-                bool flag3 = this.exports == null || this.exports.Count <= 0;
-                if (flag3)
+                if (this.exports == null || this.exports.Count <= 0)
                 {
                     MessageBox.Show("No hay exportaciones para poder usar.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 }
@@ -97,8 +88,7 @@ namespace ExcelAddIn1
                 {
                     // Filters are cached the same way, but an empty or failed load still lets the
                     // selector open.
-                    bool flag4 = this.filters == null || this.filters.Count <= 0;
-                    if (flag4)
+                    if (this.filters == null || this.filters.Count <= 0)
                     {
                         Loading loading2 = new Loading("Cargando sus filtros...");
                         loading2.Show();
@@ -113,13 +103,11 @@ namespace ExcelAddIn1
                         loading2.Close();
                     }
                     exportFormatSelector exportFormatSelector = new exportFormatSelector(this.exports, this.filters);
-                    bool flag5 = exportFormatSelector.ShowDialog() == DialogResult.OK;
-                    if (flag5)
+                    if (exportFormatSelector.ShowDialog() == DialogResult.OK)
                     {
                         ExportConfigDTO selectedExport = exportFormatSelector.selectedExport;
                         Range range = this.SelectRange("Rango", "Seleccione donde desea los datos de '" + selectedExport.name + "'");
-                        bool flag6 = range != null;
-                        if (flag6)
+                        if (range != null)
                         {
                             Loading frm = new Loading("Cargando datos...\n Dependiendo de la información este proceso puede tardar varios minutos");
                             frm.Show();
@@ -152,13 +140,11 @@ namespace ExcelAddIn1
         {
             Microsoft.Office.Interop.Excel.Application application = Globals.ThisAddIn.Application;
             Worksheet worksheet = range.Worksheet;
-            bool flag = MessageBox.Show("Desea limpiar la hoja?", "Limpiar hoja", MessageBoxButtons.YesNo) == DialogResult.Yes;
-            if (flag)
+            if (MessageBox.Show("Desea limpiar la hoja?", "Limpiar hoja", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 worksheet.Cells.ClearContents();
             }
-            bool flag2 = tbl.Rows.Count <= 0;
-            if (flag2)
+            if (tbl.Rows.Count <= 0)
             {
                 MessageBox.Show("La consulta no ha devuelto ningún resultado");
             }
@@ -214,8 +200,7 @@ namespace ExcelAddIn1
 
         private void button1_Click_1(object sender, RibbonControlEventArgs e)
         {
-            bool flag = !LoginService.checkLog() && !LoginService.doLogin();
-            if (!flag)
+            if (LoginService.checkLog() || LoginService.doLogin())
             {
                 DocumentService documentService = new DocumentService();
                 // The workbook's full path is the key used to look up similar documents; this
@@ -247,8 +232,7 @@ namespace ExcelAddIn1
 
         protected override void Dispose(bool disposing)
         {
-            bool flag = disposing && this.components != null;
-            if (flag)
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }
