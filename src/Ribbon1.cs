@@ -47,13 +47,13 @@ namespace ExcelAddIn1
         {
             // InputBox type 8 asks Excel for a range; when the user cancels, Excel returns the
             // boolean false instead of a Range.
-            object obj = Globals.ThisAddIn.Application.InputBox(message, title, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, 8);
+            object input = Globals.ThisAddIn.Application.InputBox(message, title, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, 8);
             // A bool result means the prompt was cancelled, so callers get null and must stop.
-            if (obj is bool)
+            if (input is bool)
             {
                 return null;
             }
-            return (Range)obj;
+            return (Range)input;
         }
 
         private async void button2_Click(object sender, RibbonControlEventArgs e)
@@ -90,8 +90,8 @@ namespace ExcelAddIn1
                     // selector open.
                     if (this.filters == null || this.filters.Count <= 0)
                     {
-                        Loading loading2 = new Loading("Cargando sus filtros...");
-                        loading2.Show();
+                        Loading loading = new Loading("Cargando sus filtros...");
+                        loading.Show();
                         try
                         {
                             FilterService filterService = new FilterService();
@@ -100,7 +100,7 @@ namespace ExcelAddIn1
                         catch (Exception)
                         {
                         }
-                        loading2.Close();
+                        loading.Close();
                     }
                     exportFormatSelector exportFormatSelector = new exportFormatSelector(this.exports, this.filters);
                     if (exportFormatSelector.ShowDialog() == DialogResult.OK)
@@ -115,8 +115,8 @@ namespace ExcelAddIn1
                             // responsive; writing to Excel and the dialogs stay on Excel's thread.
                             try
                             {
-                                ExportService exportService3 = new ExportService();
-                                System.Data.DataTable dt = await Task.Run(() => exportService3.GetData(selectedExport.uniqueId, exportFormatSelector.selectedFilter));
+                                ExportService exportService = new ExportService();
+                                System.Data.DataTable dt = await Task.Run(() => exportService.GetData(selectedExport.uniqueId, exportFormatSelector.selectedFilter));
                                 this.WriteDataTable(range, dt);
                             }
                             catch (Exception)
@@ -150,14 +150,14 @@ namespace ExcelAddIn1
             }
             else
             {
-                object obj = worksheet.Cells[range.Row, range.Column];
+                object firstCell = worksheet.Cells[range.Row, range.Column];
                 // Target spans one header row plus every data row: for 3 rows and 2 columns
                 // starting at B2 it covers B2:C5.
-                object obj2 = worksheet.Cells[range.Row + tbl.Rows.Count, range.Column + tbl.Columns.Count - 1];
-                Range beginCell = application.Range[obj, obj2];
+                object lastCell = worksheet.Cells[range.Row + tbl.Rows.Count, range.Column + tbl.Columns.Count - 1];
+                Range target = application.Range[firstCell, lastCell];
                 // The value passed as the range is the full target block, not only its top-left
                 // cell.
-                ExportToExcelMasiva(tbl, beginCell);
+                ExportToExcelMasiva(tbl, target);
             }
         }
 
@@ -168,9 +168,9 @@ namespace ExcelAddIn1
         public void ExportToExcelMasiva(System.Data.DataTable dt, Range range)
         {
             int rowCount = dt.Rows.Count;
-            int count = dt.Columns.Count;
+            int columnCount = dt.Columns.Count;
             // Row 0 holds column names, so data rows sit one index lower than in the table.
-            object[,] array = new object[rowCount + 1, count];
+            object[,] array = new object[rowCount + 1, columnCount];
 
             for (int i = 0; i < dt.Columns.Count; i++)
             {
