@@ -18,8 +18,7 @@ namespace ExcelAddIn1
             using (CustomHttpClient customHttpClient = new CustomHttpClient())
             {
                 HttpResponseMessage httpResponseMessage = customHttpClient.GetAsync("/api/Filter").Result;
-                bool flag = httpResponseMessage.IsSuccessStatusCode;
-                if (flag)
+                if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     result = JsonConvert.DeserializeObject<FilterDTO[]>(httpResponseMessage.Content.ReadAsStringAsync().Result);
                 }
@@ -27,11 +26,10 @@ namespace ExcelAddIn1
                 {
                     // Any non-success status becomes a generic exception; callers swallow it and
                     // carry on without filters.
-                    Exception ex = new Exception("Algo ocurrió");
-                    throw ex;
+                    throw new Exception("Algo ocurrió");
                 }
             }
-            return result.ToList<FilterDTO>();
+            return result.ToList();
         }
     }
 }

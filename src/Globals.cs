@@ -24,15 +24,13 @@ namespace ExcelAddIn1
             }
             set
             {
-                bool flag = Globals._ThisAddIn == null;
-                if (flag)
+                if (Globals._ThisAddIn == null)
                 {
                     Globals._ThisAddIn = value;
                 }
                 else
                 {
-                    NotSupportedException ex = new NotSupportedException();
-                    throw ex;
+                    throw new NotSupportedException();
                 }
             }
         }
@@ -48,15 +46,13 @@ namespace ExcelAddIn1
             }
             set
             {
-                bool flag = Globals._factory == null;
-                if (flag)
+                if (Globals._factory == null)
                 {
                     Globals._factory = value;
                 }
                 else
                 {
-                    NotSupportedException ex = new NotSupportedException();
-                    throw ex;
+                    throw new NotSupportedException();
                 }
             }
         }
@@ -69,8 +65,7 @@ namespace ExcelAddIn1
         {
             get
             {
-                bool flag = Globals._ThisRibbonCollection == null;
-                if (flag)
+                if (Globals._ThisRibbonCollection == null)
                 {
                     Globals._ThisRibbonCollection = new ThisRibbonCollection(Globals._factory.GetRibbonFactory());
                 }
