@@ -15,8 +15,8 @@ namespace ExcelAddIn1
                 var response = client.GetAsync("/api/export").Result;
                 if (response.IsSuccessStatusCode)
                 {
-                    var result2 = response.Content.ReadAsStringAsync().Result;
-                    return JsonConvert.DeserializeObject<ExportConfigDTO[]>(result2).ToList();
+                    var json = response.Content.ReadAsStringAsync().Result;
+                    return JsonConvert.DeserializeObject<ExportConfigDTO[]>(json).ToList();
                 }
                 else
                 {
@@ -56,8 +56,8 @@ namespace ExcelAddIn1
                 {
                     // Column types come from the JSON values rather than all being strings.
                     JsonSerializerSettings settings = new JsonSerializerSettings { Converters = new TypeInferringDataTableConverter[] { new TypeInferringDataTableConverter() } };
-                    var result2 = response.Content.ReadAsStringAsync().Result;
-                    return JsonConvert.DeserializeObject<DataTable>(result2, settings);
+                    var json = response.Content.ReadAsStringAsync().Result;
+                    return JsonConvert.DeserializeObject<DataTable>(json, settings);
                 }
                 else
                 {
