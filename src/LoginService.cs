@@ -15,7 +15,7 @@ namespace ExcelAddIn1
             {
                 _token = login.token;
                 return true;
-            };
+            }
 
             return false;
         }
